@@ -101,7 +101,7 @@ public override void OnEnter(){base.OnEnter();target=LashTargeting.Aim(character
 
 public sealed class LashFlogState : LashCastState {
  bool fired;
-public override void OnEnter(){base.OnEnter();controller?.Voice(3);controller?.Motion("ability_flog",.95f,false);LashAudio.Play(gameObject,"lash_a3_flog_cast",.8f);LashWhipAssets.Cast(characterBody);}
+public override void OnEnter(){base.OnEnter();controller?.Voice(3);controller?.Motion("ability_flog",.95f,false);LashAudio.Play(gameObject,"lash_a3_flog_cast",.8f);LashEffects.Cast(characterBody,"flog",.95f);LashWhipAssets.Cast(characterBody);}
  /// <summary>
  /// Damage is applied on the server only. Healing adds 40% of the damage dealt to player-controlled
  /// targets and 16% for others, and is applied once in total.
