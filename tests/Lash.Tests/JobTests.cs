@@ -154,6 +154,8 @@ public class JobTests : IDisposable {
    Assert.Contains("sound lash_weapon_fire_01 volume 0.275", host.Show());
    var c = host.Lash.GetComponent<LashController>(); c.Voice(1); c.Voice(2);
    Assert.Single(UnityEngine.Object.FindObjectsOfType<AudioSource>(), a => a.clip.name.StartsWith("lash_use_power"));
+   var count = UnityEngine.Object.FindObjectsOfType<AudioSource>().Length; LashAudio.Play(host.Lash.gameObject, "lash_unknown", 1);
+   Assert.Equal(count, UnityEngine.Object.FindObjectsOfType<AudioSource>().Length);
   } finally { AudioManager.cvVolumeMaster.value = 100; }
  }
 
