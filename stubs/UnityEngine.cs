@@ -812,7 +812,7 @@ public partial class LineRenderer : Renderer
 
 public static partial class Graphics
 {
-    public struct Draw { public Mesh mesh; public Matrix4x4 matrix; public Material material; public Camera camera; }
+    public partial struct Draw { public Mesh mesh; public Matrix4x4 matrix; public Material material; public Camera camera; }
     public static readonly List<Draw> Draws = new List<Draw>();
     public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer, Camera camera = null) => Draws.Add(new Draw { mesh = mesh, matrix = matrix, material = material, camera = camera });
 }
