@@ -15,12 +15,14 @@ namespace Wish.Lash {
                 if (Encoding.ASCII.GetString(reader.ReadBytes(8)) != "VICMOT01") throw new InvalidDataException("Lash motion header");
                 int boneCount = reader.ReadInt32();
                 if (boneCount < 1 || boneCount > 2048) throw new InvalidDataException("Lash bone count");
-                Bones = new string[boneCount];
-                for (int index = 0; index < boneCount; index++) Bones[index] = reader.ReadString();
+                string[] bones = new string[boneCount];
+                for (int index = 0; index < boneCount; index++) bones[index] = reader.ReadString();
                 int clipCount = reader.ReadInt32();
                 if (clipCount < 1 || clipCount > 1024) throw new InvalidDataException("Lash clip count");
-                // Clips are cleared only after the header and bone table parse, so a bad header
-                // leaves the previous bank intact, but a failure mid-clip leaves it partly filled.
+                // Bones and clips are replaced only after the header, bone table and clip count
+                // parse, so these leave the previous bank intact, but a failure mid-clip leaves it
+                // partly filled.
+                Bones = bones;
                 Clips.Clear();
                 for (int index = 0; index < clipCount; index++) {
                     LashClip clip = new LashClip { Name = reader.ReadString(), Duration = reader.ReadSingle(), Frames = reader.ReadInt32() };

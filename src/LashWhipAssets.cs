@@ -33,9 +33,9 @@ internal static class LashWhipAssets {
  var normal=new Texture2D(2,2,TextureFormat.RGBA32,false,true);ImageConversion.LoadImage(normal,File.ReadAllBytes(Path.Combine(directory2,"normal.png")));
  if(Material.HasProperty("_NormalTex"))Material.SetTexture("_NormalTex",normal);}
  /// <summary>
- /// Does nothing until Load has succeeded, so a missing or bad asset only drops the visual.
+ /// Does nothing until Load has read the whip path, so a missing or bad asset file only drops the visual.
  /// </summary>
- internal static void Cast(CharacterBody owner){if(!owner||Positions==null)return;var o=new GameObject("Lash original animated Flog whip");o.AddComponent<LashWhipActor>().Begin(owner);}
+ internal static void Cast(CharacterBody owner){if(!owner||PathPoints==null)return;var o=new GameObject("Lash original animated Flog whip");o.AddComponent<LashWhipActor>().Begin(owner);}
 }
 /// <summary>
 /// The late execution order lets posing read the hand bone after animation has updated it.
