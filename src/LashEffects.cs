@@ -30,21 +30,21 @@ static Material CableMat(string texture,bool ultimate) { Material m=new Material
 internal static void Cast(CharacterBody body,string key,float seconds) {
  // Any key not listed here, including a misspelt one, falls through to the death slam start
  // effect.
- string r=key=="groundstrike_air"?"particles/abilities/lash/lash_ground_strike_aerial.vpcf":key=="groundstrike_impact"?"particles/abilities/lash/lash_ground_strike_v2_cone.vpcf":key=="flog"?"particles/abilities/lash/lash_flog_cast.vpcf":key=="deathslam_cast"?"particles/abilities/lash/lash_final_strike_cast.vpcf":"particles/abilities/lash/lash_death_slam_start.vpcf";
+ string resource=key=="groundstrike_air"?"particles/abilities/lash/lash_ground_strike_aerial.vpcf":key=="groundstrike_impact"?"particles/abilities/lash/lash_ground_strike_v2_cone.vpcf":key=="flog"?"particles/abilities/lash/lash_flog_cast.vpcf":key=="deathslam_cast"?"particles/abilities/lash/lash_final_strike_cast.vpcf":"particles/abilities/lash/lash_death_slam_start.vpcf";
  // Only the ground strike impact is flattened and snapped to the floor. Every other key is drawn
  // at the feet and follows the body.
- var dir=body.inputBank.aimDirection; var pos=body.footPosition; bool ground=key!="groundstrike_impact";
+ var dir=body.inputBank.aimDirection; var pos=body.footPosition; bool follow=key!="groundstrike_impact";
  // The ray starts 0.5 above the feet and reaches 3 down, so floors up to 2.5 below the feet are
  // found. The 0.025 lift along the normal keeps the decal off the surface.
- if(!ground){ dir=Vector3.ProjectOnPlane(dir,Vector3.up).normalized; if(dir.sqrMagnitude<0.01f)dir=body.characterDirection.forward; Vector3 from=pos+Vector3.up*.5f; Vector3 down=Vector3.down; float distance=3f; RaycastHit hit; var layer=LayerIndex.world; if(Physics.Raycast(from,down,out hit,distance,layer.mask,QueryTriggerInteraction.Ignore))pos=hit.point+hit.normal*.025f;}
- Spawn(body,r,seconds,pos,dir,ground);
+ if(!follow){ dir=Vector3.ProjectOnPlane(dir,Vector3.up).normalized; if(dir.sqrMagnitude<0.01f)dir=body.characterDirection.forward; if(Physics.Raycast(pos+Vector3.up*.5f,Vector3.down,out RaycastHit hit,3f,LayerIndex.world.mask,QueryTriggerInteraction.Ignore))pos=hit.point+hit.normal*.025f;}
+ Spawn(body,resource,seconds,pos,dir,follow);
 }
 internal static void Impact(CharacterBody body,Vector3 position,float seconds){ Spawn(body,"particles/abilities/lash/final_strike_impact.vpcf",seconds,position,body.transform.forward,false); LashAudio.Play(body.gameObject,"lash_death_slam_impact_",.8f,false); }
 internal static void FlogHit(CharacterBody body,CharacterBody target){ Spawn(body,"particles/abilities/lash/lash_flog_lifeleach.vpcf",.6f,target.corePosition,(body.corePosition-target.corePosition).normalized,false,body.corePosition); }
 internal static void Shot(CharacterBody body,Vector3 origin,Vector3 direction){
  Spawn(body,"particles/weapon_fx/lash/lash_muzzle_flash.vpcf",.12f,origin,direction,true);
  // The tracer stops at the first world hit, or at 80 units if nothing is hit.
- Vector3 end=origin+direction*80f; RaycastHit hit; var layer=LayerIndex.world; if(Physics.Raycast(origin,direction,out hit,80f,layer.mask,QueryTriggerInteraction.Ignore))end=hit.point;
+ Vector3 end=origin+direction*80f; if(Physics.Raycast(origin,direction,out RaycastHit hit,80f,LayerIndex.world.mask,QueryTriggerInteraction.Ignore))end=hit.point;
  // The tracer lasts its travel time at 300 units per second plus 0.08. A full 80 unit shot gives
  // 80/300 + 0.08 ≈ 0.35 s.
  Spawn(body,"particles/weapon_fx/lash/lash_tracer.vpcf",Vector3.Distance(origin,end)/300f+.08f,origin,direction,false,end);
@@ -52,9 +52,9 @@ internal static void Shot(CharacterBody body,Vector3 origin,Vector3 direction){
 static void Spawn(CharacterBody body,string resource,float duration,Vector3 position,Vector3 direction,bool follow,Vector3? end=null){
  // A failed start is logged and its object destroyed, so one bad effect never breaks the skill
  // that spawned it.
- if(!body||Graphs==null)return; GameObject g=null; try { g=new GameObject("Lash original "+Path.GetFileNameWithoutExtension(resource)); var a=g.AddComponent<LashNativeActor>();a.Begin(body,resource,duration,position,direction,follow,end);} catch(Exception e){ if(g)UnityEngine.Object.Destroy(g); Debug.LogWarning("Lash effect "+resource+": "+e.Message);}
+ if(!body||Graphs==null)return; GameObject g=null; try { g=new GameObject("Lash original "+Path.GetFileNameWithoutExtension(resource)); g.AddComponent<LashNativeActor>().Begin(body,resource,duration,position,direction,follow,end);} catch(Exception e){ if(g)UnityEngine.Object.Destroy(g); Debug.LogWarning("Lash effect "+resource+": "+e.Message);}
 }
-internal static LashTether Cable(CharacterBody owner,CharacterBody target,float duration, bool ultimate=false){ if(!owner||!target)return null; GameObject g=new GameObject("Lash tether"); var t=g.AddComponent<LashTether>();t.Begin(owner,target,duration,ultimate);return t;}
+internal static LashTether Cable(CharacterBody owner,CharacterBody target,float duration, bool ultimate=false){ if(!owner||!target)return null; var t=new GameObject("Lash tether").AddComponent<LashTether>();t.Begin(owner,target,duration,ultimate);return t;}
 }
 [DefaultExecutionOrder(300)]
 public sealed class LashNativeActor:MonoBehaviour {
@@ -176,7 +176,7 @@ static class LashModel {
   for(int i=0;i<nodes;i++){int p=parents[i];if(p<-1||p>=nodes||p==i)throw new InvalidDataException("Invalid Lash node parent");if(p>=0)transforms[i].SetParent(transforms[p],false);} 
   int meshes=Count(reader,128);
   for(int m=0;m<meshes;m++){
-   string meshName=reader.ReadString();string shader=reader.ReadString();int nodeIndex=reader.ReadInt32();if(nodeIndex<0||nodeIndex>=nodes)throw new InvalidDataException("Invalid Lash mesh node");
+   string meshName=reader.ReadString();string texture=reader.ReadString();int nodeIndex=reader.ReadInt32();if(nodeIndex<0||nodeIndex>=nodes)throw new InvalidDataException("Invalid Lash mesh node");
    int boneCount=Count(reader,4096);Transform[] bones=new Transform[boneCount];for(int i=0;i<boneCount;i++){int b=reader.ReadInt32();if(b<0||b>=nodes)throw new InvalidDataException("Invalid Lash bone");bones[i]=transforms[b];}
    // Each matrix is stored column by column, hence the swapped indexer.
    Matrix4x4[] binds=new Matrix4x4[boneCount];for(int i=0;i<boneCount;i++)for(int r=0;r<4;r++)for(int c=0;c<4;c++)binds[i][c,r]=reader.ReadSingle();
@@ -193,7 +193,7 @@ static class LashModel {
    // white.
    GameObject part=new GameObject("LashPart_"+meshName);part.transform.SetParent(transforms[nodeIndex],false);Mesh mesh=new Mesh{name="Lash "+meshName,indexFormat=UnityEngine.Rendering.IndexFormat.UInt32,vertices=vertices,normals=normals,uv=uv,tangents=tangents,boneWeights=weights,bindposes=binds,triangles=triangles};mesh.colors32=Enumerable.Repeat(new Color32(255,255,255,255),vertexCount).ToArray();
    // updateWhenOffscreen keeps skinned bounds current, so animated limbs are not culled.
-   mesh.RecalculateBounds();SkinnedMeshRenderer renderer=part.AddComponent<SkinnedMeshRenderer>();renderer.sharedMesh=mesh;renderer.bones=bones;renderer.rootBone=transforms[0];renderer.localBounds=mesh.bounds;renderer.updateWhenOffscreen=true;renderer.sharedMaterial=materialFactory(meshName,shader);
+   mesh.RecalculateBounds();SkinnedMeshRenderer renderer=part.AddComponent<SkinnedMeshRenderer>();renderer.sharedMesh=mesh;renderer.bones=bones;renderer.rootBone=transforms[0];renderer.localBounds=mesh.bounds;renderer.updateWhenOffscreen=true;renderer.sharedMaterial=materialFactory(meshName,texture);
   }
   // Leftover bytes mean the file was not read as written, so it is rejected.
   if(reader.BaseStream.Position!=reader.BaseStream.Length)throw new InvalidDataException("Trailing Lash model data");
