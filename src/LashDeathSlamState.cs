@@ -78,7 +78,7 @@ namespace Wish.Lash
             // to release.
             if (!NetworkServer.active) return;
             foreach (var target in targets)
-                if ((bool)target && target.GetComponent<LashSlamVictim>() is LashSlamVictim v) v.Release();
+                if (target && target.GetComponent<LashSlamVictim>() is LashSlamVictim v) v.Release();
         }
     }
     public sealed class LashDeathSlamState : LashCastState
@@ -105,7 +105,7 @@ namespace Wish.Lash
             LashEffects.Cast(characterBody, "deathslam_cast", 1.5f);
             foreach (var targetObject in Targets)
             {
-                var target = (bool)targetObject ? targetObject.GetComponent<CharacterBody>() : null;
+                var target = targetObject ? targetObject.GetComponent<CharacterBody>() : null;
                 if (!target) continue;
                 ropes.Add(LashEffects.Cable(characterBody, target, 5f, true));
                 // Bosses get a tether but are never lifted.
@@ -177,12 +177,12 @@ namespace Wish.Lash
                 var slot = 0;
                 foreach (var targetObject in Targets)
                 {
-                var target = (bool)targetObject ? targetObject.GetComponent<CharacterBody>() : null;
-                if (!target || !target.healthComponent || !target.healthComponent.alive || target.isBoss) continue;
-                var victim = targetObject.GetComponent<LashSlamVictim>();
-                // A target that was not held during the lift, for example one whose victim already
-                // released, is picked up here before being thrown.
-                if (!victim) { victim = targetObject.AddComponent<LashSlamVictim>(); victim.Begin(characterBody); }
+                    var target = targetObject ? targetObject.GetComponent<CharacterBody>() : null;
+                    if (!target || !target.healthComponent || !target.healthComponent.alive || target.isBoss) continue;
+                    var victim = targetObject.GetComponent<LashSlamVictim>();
+                    // A target that was not held during the lift, for example one whose victim already
+                    // released, is picked up here before being thrown.
+                    if (!victim) { victim = targetObject.AddComponent<LashSlamVictim>(); victim.Begin(characterBody); }
                     // slot only advances for targets that are actually thrown, so skipped bodies
                     // leave no gaps in the spread.
                     var index = slot++;
@@ -194,7 +194,7 @@ namespace Wish.Lash
         /// Ground hits during the first 0.3 s are ignored, because victims are still being pulled
         /// in and the caster should not slam yet.
         /// </summary>
-        private void Landed(ref CharacterMotor.HitGroundInfo info) { if (fixedAge >= .3f) landed = true; }
+        private void Landed(ref CharacterMotor.HitGroundInfo info) { if (fixedAge >= LashDeathSlamRules.PullSeconds) landed = true; }
         public override void FixedUpdate()
         {
             base.FixedUpdate();
@@ -202,8 +202,8 @@ namespace Wish.Lash
             // The motor's own grounded flag can miss a landing after forced velocities, so a short
             // downward ray from the capsule bottom also counts. Slopes steeper than a normal.y of
             // 0.35 are not accepted.
-            var grounded = fixedAge >= .3f && characterMotor && (landed || characterMotor.isGrounded);
-            if (fixedAge >= .3f && !grounded && characterMotor)
+            var grounded = fixedAge >= LashDeathSlamRules.PullSeconds && characterMotor && (landed || characterMotor.isGrounded);
+            if (fixedAge >= LashDeathSlamRules.PullSeconds && !grounded && characterMotor)
             {
                 var capsule = characterMotor.GetComponent<CapsuleCollider>();
                 var feet = characterBody.footPosition;
@@ -221,7 +221,7 @@ namespace Wish.Lash
                 {
                     // During the 0.3 s pull phase the caster keeps horizontal motion but has no
                     // vertical motion.
-                    if (fixedAge < .3f) { var hold = characterMotor.velocity; hold.y = 0; characterMotor.velocity = hold; }
+                    if (fixedAge < LashDeathSlamRules.PullSeconds) { var hold = characterMotor.velocity; hold.y = 0; characterMotor.velocity = hold; }
                     else
                     {
                         // origin is passed as gather too, so the caster skips the pull curve and
@@ -232,7 +232,7 @@ namespace Wish.Lash
                         var velocity = (current - characterBody.footPosition) / Time.fixedDeltaTime;
                         // Once the path time is over without touching ground, the caster keeps
                         // falling at 20 or more per second rather than hovering at the end point.
-                        if (fixedAge >= .3f + duration) velocity.y = Mathf.Min(velocity.y, -20f);
+                        if (fixedAge >= LashDeathSlamRules.PullSeconds + duration) velocity.y = Mathf.Min(velocity.y, -20f);
                         characterMotor.velocity = Vector3.ClampMagnitude(velocity, 80f);
                     }
                 }
@@ -265,7 +265,7 @@ namespace Wish.Lash
                 var slot = 0;
                 foreach (var targetObject in Targets)
                 {
-                    var target = (bool)targetObject ? targetObject.GetComponent<CharacterBody>() : null;
+                    var target = targetObject ? targetObject.GetComponent<CharacterBody>() : null;
                     if (!target || !target.healthComponent || !target.healthComponent.alive) continue;
                     // Held victims are snapped to their spread spots around the impact before
                     // damage is dealt.
@@ -313,8 +313,8 @@ namespace Wish.Lash
         {
             // Pull phase: eases from the victim's position at the throw to its gather spot in
             // front of the caster.
-            if (age < .3f) return Vector3.Lerp(origin, gather, Mathf.SmoothStep(0, 1, Mathf.Clamp01(age / .3f)));
-            var t = Mathf.Clamp01((age - .3f) / slamDuration);
+            if (age < LashDeathSlamRules.PullSeconds) return Vector3.Lerp(origin, gather, Mathf.SmoothStep(0, 1, Mathf.Clamp01(age / LashDeathSlamRules.PullSeconds)));
+            var t = Mathf.Clamp01((age - LashDeathSlamRules.PullSeconds) / slamDuration);
             // t squared starts slowly and speeds up, so the slam hits hardest at the end.
             return Vector3.Lerp(gather, destination, t * t);
         }
@@ -445,9 +445,9 @@ namespace Wish.Lash
 
         private LineRenderer Line(string name, float width)
         {
-            var gameObject = new GameObject(name);
-            gameObject.transform.SetParent(transform, false);
-            var line = gameObject.AddComponent<LineRenderer>();
+            var lineObject = new GameObject(name);
+            lineObject.transform.SetParent(transform, false);
+            var line = lineObject.AddComponent<LineRenderer>();
             line.sharedMaterial = LashEffects.CableMaterial;
             line.useWorldSpace = true;
             line.widthMultiplier = width;
