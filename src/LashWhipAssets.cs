@@ -9,10 +9,10 @@ namespace Wish.Lash {
 internal static class LashWhipAssets {
  internal static Vector3[][] Positions,Normals,PathPoints;internal static Vector2[] Uv;internal static int[] Triangles;internal static float Duration;internal static Material Material,ElectricMaterial;
  static Vector3 V(BinaryReader r)=>new Vector3(r.ReadSingle(),r.ReadSingle(),r.ReadSingle());
- internal static void Load(string directory,Material original){string directory2=Path.Combine(directory,"flog-whip");
+ internal static void Load(string directory,Material original){string whipDirectory=Path.Combine(directory,"flog-whip");
  // Layout is an 8-byte tag, then vertex, index and frame counts and a duration, then per-vertex
  // UVs, the indices, and, for each frame, all positions followed by all normals.
- using(var r=new BinaryReader(File.OpenRead(Path.Combine(directory2,"whip-animation.bin")))){if(Encoding.ASCII.GetString(r.ReadBytes(8))!="LWHIP001")throw new InvalidDataException("Original whip animation header");int vertices=r.ReadInt32(),indices=r.ReadInt32(),frames=r.ReadInt32();Duration=r.ReadSingle();
+ using(var r=new BinaryReader(File.OpenRead(Path.Combine(whipDirectory,"whip-animation.bin")))){if(Encoding.ASCII.GetString(r.ReadBytes(8))!="LWHIP001")throw new InvalidDataException("Original whip animation header");int vertices=r.ReadInt32(),indices=r.ReadInt32(),frames=r.ReadInt32();Duration=r.ReadSingle();
  // Bounds reject corrupt counts before they are used to size arrays; at least two frames are
  // needed for interpolation.
  if(vertices<1||vertices>100000||indices<3||indices>1000000||frames<2||frames>1000||Duration<=0f)throw new InvalidDataException("Original whip animation bounds");
@@ -23,14 +23,14 @@ internal static class LashWhipAssets {
  Positions=new Vector3[frames][];Normals=new Vector3[frames][];for(int f=0;f<frames;f++){Positions[f]=new Vector3[vertices];Normals[f]=new Vector3[vertices];for(int v=0;v<vertices;v++)Positions[f][v]=V(r);for(int v=0;v<vertices;v++)Normals[f][v]=V(r);}}
  // The path must have the same frame count as the mesh animation so one frame index serves both;
  // at least two points are needed to form a line.
- using(var r=new BinaryReader(File.OpenRead(Path.Combine(directory2,"whip-path.bin")))){if(Encoding.ASCII.GetString(r.ReadBytes(8))!="LWPTH001")throw new InvalidDataException("Whip path header");int frames=r.ReadInt32(),points=r.ReadInt32();if(frames!=Positions.Length||points<2||points>128)throw new InvalidDataException("Whip path bounds");
+ using(var r=new BinaryReader(File.OpenRead(Path.Combine(whipDirectory,"whip-path.bin")))){if(Encoding.ASCII.GetString(r.ReadBytes(8))!="LWPTH001")throw new InvalidDataException("Whip path header");int frames=r.ReadInt32(),points=r.ReadInt32();if(frames!=Positions.Length||points<2||points>128)throw new InvalidDataException("Whip path bounds");
  PathPoints=new Vector3[frames][];for(int f=0;f<frames;f++){PathPoints[f]=new Vector3[points];for(int p=0;p<points;p++)PathPoints[f][p]=V(r);}}
  ElectricMaterial=new Material(LashEffects.UltimateMaterial){name="Lash animated energy whip"};
  ElectricMaterial.SetFloat("_Overbright",1.6f);
  Material=new Material(original){name="Lash original animated Flog whip"};
- var tex=new Texture2D(2,2,TextureFormat.RGBA32,false);ImageConversion.LoadImage(tex,File.ReadAllBytes(Path.Combine(directory2,"color.png")));
+ var tex=new Texture2D(2,2,TextureFormat.RGBA32,false);ImageConversion.LoadImage(tex,File.ReadAllBytes(Path.Combine(whipDirectory,"color.png")));
  Material.SetTexture("_MainTex",tex);if(Material.HasProperty("_Color"))Material.SetColor("_Color",Color.white);if(Material.HasProperty("_Fade"))Material.SetFloat("_Fade",1f);
- var normal=new Texture2D(2,2,TextureFormat.RGBA32,false,true);ImageConversion.LoadImage(normal,File.ReadAllBytes(Path.Combine(directory2,"normal.png")));
+ var normal=new Texture2D(2,2,TextureFormat.RGBA32,false,true);ImageConversion.LoadImage(normal,File.ReadAllBytes(Path.Combine(whipDirectory,"normal.png")));
  if(Material.HasProperty("_NormalTex"))Material.SetTexture("_NormalTex",normal);}
  /// <summary>
  /// Does nothing until Load has read the whip path, so a missing or bad asset file only drops the visual.
@@ -41,7 +41,7 @@ internal static class LashWhipAssets {
 /// The late execution order lets posing read the hand bone after animation has updated it.
 /// </summary>
 [DefaultExecutionOrder(275)]public sealed class LashWhipActor:MonoBehaviour {CharacterBody owner;Transform hand;LineRenderer core,glow;Vector3[] path;float age;
- internal void Begin(CharacterBody body){owner=body;var visual=owner.GetComponent<LashController>();var model=visual?visual.Visual:null;hand=model?model.GetComponentsInChildren<Transform>(true).FirstOrDefault(t=>t.name=="hand_R"):null;path=new Vector3[LashWhipAssets.PathPoints[0].Length];
+ internal void Begin(CharacterBody body){owner=body;var controller=owner.GetComponent<LashController>();var visual=controller?controller.Visual:null;hand=visual?visual.GetComponentsInChildren<Transform>(true).FirstOrDefault(t=>t.name=="hand_R"):null;path=new Vector3[LashWhipAssets.PathPoints[0].Length];
   core=Ribbon("Flog energy core",.014f,new Color(.55f,.8f,1f,1f));glow=Ribbon("Flog energy glow",.036f,new Color(.12f,.28f,.65f,.4f));Pose();}
  /// <summary>
  /// Lines are in local space, so moving and rotating the root carries the whole whip with the hand.
