@@ -85,7 +85,7 @@ namespace Wish.Lash
                 // The provider reads Body, Survivor, Skills and Families when the game loads
                 // content, so they must all be filled in before this point.
                 ContentManager.collectContentPackProviders += add => add(new LashContent());
-                Logger.LogInfo("Lash 0.1.15 registered: gun, Ground Strike, Grapple, Flog and Death Slam.");
+                Logger.LogInfo("Lash " + Version + " registered: gun, Ground Strike, Grapple, Flog and Death Slam.");
             }
             catch (Exception e) { Logger.LogError("LASH INITIALIZATION FAILED: " + e); }
         }

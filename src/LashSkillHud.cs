@@ -31,7 +31,7 @@ arranged=true;Center(roots[0],right-4*spacing,rowY);Center(roots[1],right-3*spac
 /// Subtracting the rect's center offset puts the visual center, not the pivot, on the target point.
 /// </summary>
 void Center(RectTransform rect,float x,float y){var pivot=rect.rect.center;rect.position=common.TransformPoint(new Vector3(x,y,rowZ))-rect.TransformVector(new Vector3(pivot.x,pivot.y,0));}
-TextMeshProUGUI Label(string name,Transform parent,Vector2 offset,float width,float size){var go=new GameObject(name,typeof(RectTransform));go.transform.SetParent(parent,false);var rt=go.GetComponent<RectTransform>();rt.anchorMin=rt.anchorMax=new Vector2(.5f,.5f);rt.sizeDelta=new Vector2(width,22);rt.anchoredPosition=offset;var text=go.AddComponent<TextMeshProUGUI>();if(icon&&icon.cooldownText)text.font=icon.cooldownText.font;text.fontSize=size;text.alignment=TextAlignmentOptions.Center;text.color=Color.white;text.raycastTarget=false;var element=go.AddComponent<LayoutElement>();element.ignoreLayout=true;return text;}
+TextMeshProUGUI Label(string name,Transform parent,Vector2 offset,float width,float size){var go=new GameObject(name,typeof(RectTransform));go.transform.SetParent(parent,false);var rt=go.GetComponent<RectTransform>();rt.anchorMin=rt.anchorMax=new Vector2(.5f,.5f);rt.sizeDelta=new Vector2(width,22);rt.anchoredPosition=offset;var text=go.AddComponent<TextMeshProUGUI>();if(icon&&icon.cooldownText)text.font=icon.cooldownText.font;text.fontSize=size;text.alignment=TextAlignmentOptions.Center;text.color=Color.white;text.raycastTarget=false;go.AddComponent<LayoutElement>().ignoreLayout=true;return text;}
 /// <summary>
 /// The arranged flag keeps Restore from writing the saved positions when nothing has been moved.
 /// </summary>
